@@ -1,0 +1,192 @@
+using System;
+using Jaldenix.Filter.Common;
+using Jaldenix.Filter.Driver;
+using Xunit;
+
+namespace Jaldenix.Filter.Tests
+{
+    /// <summary>
+    /// The controller's jobs against the pump stand-in on a serial pty pair.
+    /// </summary>
+    [Collection("Pump")]
+    public class FilterControllerTests
+    {
+        private readonly PumpFixture _pump;
+        private readonly FilterController _controller;
+
+        public FilterControllerTests(PumpFixture pump)
+        {
+            _pump = pump;
+            _controller = pump.Controller;
+        }
+
+        private PumpModes Mode()
+        {
+            return _controller.GetOperationalMode(_controller.GetFilterData().PumpeMode);
+        }
+
+        [Fact]
+        public void DeviceTypeAndFirmware()
+        {
+            Assert.Equal((int)FilterTypes.Filter_2074_2274, _controller.GetFilterDeviceType());
+            Assert.Equal("1.7", _controller.GetFilterFirmwareVersion());
+            Assert.False(_controller.IsExecutingCommand);
+        }
+
+        [Fact]
+        public void ActualDataFollowsTheStep()
+        {
+            _controller.SetConstantFlow(6);
+
+            FilterData data = _controller.GetFilterData();
+
+            Assert.Equal(6, data.SollStep);
+            Assert.Equal(1, data.PumpeOn);
+            float flow = FilterParametersHelper.CalculateFlow(FilterTypes.Filter_2074_2274, 7, UnitSystems.Metric);
+            Assert.Equal((int)(flow / 60 * 100), data.DFS);
+        }
+
+        [Fact]
+        public void ConstantFlow()
+        {
+            Assert.True(_controller.SetConstantFlow(3));
+
+            Assert.Equal(3, _controller.GetFilterData().SollStep);
+            Assert.Equal(PumpModes.CONSTANT, Mode());
+        }
+
+        [Fact]
+        public void BioMode()
+        {
+            Assert.True(_controller.SetBioMode(11, 2, 6, 30));
+
+            FilterSettingsData settings = _controller.GetFilterSettingsData();
+            SpecialData special = _controller.GetSpecialFilterData();
+            Assert.Equal(11, settings.FlowRateDay);
+            Assert.Equal(2, settings.FlowRateNight);
+            Assert.Equal(6, special.StartHour);
+            Assert.Equal(30, special.StartMinute);
+            Assert.Equal(PumpModes.BIO, Mode());
+        }
+
+        [Fact]
+        public void PulseMode()
+        {
+            Assert.True(_controller.SetPulseMode(13, 4, 40, 15));
+
+            FilterSettingsData settings = _controller.GetFilterSettingsData();
+            Assert.Equal(13, settings.FlowRateHigh);
+            Assert.Equal(4, settings.FlowRateLow);
+            Assert.Equal(40, settings.HighDuration);
+            Assert.Equal(15, settings.LowDuration);
+            Assert.Equal(PumpModes.PULSE, Mode());
+        }
+
+        [Fact]
+        public void ManualModeWithKeys()
+        {
+            Assert.True(_controller.SetManualMode());
+            Assert.Equal(PumpModes.MANUAL, Mode());
+            Assert.Equal(0, _controller.GetFilterData().SollStep);
+
+            Assert.True(_controller.IncreaseManualFlow());
+            Assert.True(_controller.IncreaseManualFlow());
+            Assert.Equal(2, _controller.GetFilterData().SollStep);
+
+            Assert.True(_controller.DecreaseManualFlow());
+            Assert.Equal(1, _controller.GetFilterData().SollStep);
+        }
+
+        [Fact]
+        public void SpecialFilterData()
+        {
+            Assert.True(_controller.SetSpecialFilterData(21, 15));
+
+            SpecialData special = _controller.GetSpecialFilterData();
+            Assert.Equal(21, special.StartHour);
+            Assert.Equal(15, special.StartMinute);
+        }
+
+        [Fact]
+        public void ChangingAndReleasingThePort()
+        {
+            try
+            {
+                _controller.SetConstantFlow(2);
+                _controller.ChangePortName(_pump.SecondPumpPort);
+                _controller.SetConstantFlow(8);
+                Assert.Equal(8, _controller.GetFilterData().SollStep);
+
+                _controller.ChangePortName(_pump.PumpPort);
+                Assert.Equal(2, _controller.GetFilterData().SollStep);
+
+                _controller.UninitializeCurrentPort();
+                Assert.Throws<InvalidOperationException>(() => _controller.GetFilterData());
+            }
+            finally
+            {
+                _pump.Restore();
+            }
+        }
+
+        [Fact]
+        public void ConstantFlowOutsideTheStepsSendsNothing()
+        {
+            try
+            {
+                // With no port open, any exchange would throw.
+                _controller.UninitializeCurrentPort();
+                Assert.False(_controller.SetConstantFlow(-1));
+                Assert.False(_controller.SetConstantFlow(15));
+                Assert.False(_controller.IsExecutingCommand);
+            }
+            finally
+            {
+                _pump.Restore();
+            }
+        }
+
+        [Fact]
+        public void PortWithNoPumpTimesOut()
+        {
+            try
+            {
+                _controller.InitializeFilterDriver(_pump.SilentPort);
+                Assert.Throws<TimeoutException>(() => _controller.GetFilterDeviceType());
+            }
+            finally
+            {
+                _pump.Restore();
+            }
+        }
+
+        [Fact]
+        public void BusDeviceDropsTheEcho()
+        {
+            try
+            {
+                _controller.SetDeviceType(true);
+                _controller.InitializeFilterDriver(_pump.EchoPort);
+
+                Assert.True(_controller.SetConstantFlow(5));
+                Assert.Equal(5, _controller.GetFilterData().SollStep);
+                Assert.Equal((int)FilterTypes.Filter_2074_2274, _controller.GetFilterDeviceType());
+            }
+            finally
+            {
+                _pump.Restore();
+            }
+        }
+
+        [Theory]
+        [InlineData(0x0000, PumpModes.PM_UNAVAILABLE)]
+        [InlineData(0x0001, PumpModes.PM_NORMAL)]
+        [InlineData(0x0005, PumpModes.PULSE)]
+        [InlineData(0x0028, PumpModes.MANUAL)]
+        [InlineData(0x4000, PumpModes.PM_UNDEFINED)]
+        public void OperationalModeDecoding(short reported, PumpModes expected)
+        {
+            Assert.Equal(expected, _controller.GetOperationalMode(reported));
+        }
+    }
+}
