@@ -200,6 +200,7 @@ namespace Jaldenix.Filter.Control
                 MainWindowViewModel = new MainWindowViewModel();
                 MainWindowViewModel.OnUnitSystemChanged += MainWindowViewModel_OnUnitSystemChanged;
                 MainWindowViewModel.OnSollStepChanged += MainWindowViewModel_OnSollStepChanged;
+                MainWindowViewModel.OnCableTypeChanged += MainWindowViewModel_OnCableTypeChanged;
                 mainWindow.DataContext = MainWindowViewModel;
                 MainAppWindow = mainWindow;
                 // The main window is shown before the splash closes, so some window is open at
@@ -252,6 +253,12 @@ namespace Jaldenix.Filter.Control
         {
             if (OnUnitSystemChanged != null)
                 OnUnitSystemChanged(sender, EventArgs.Empty);
+        }
+
+        void MainWindowViewModel_OnCableTypeChanged(object sender, EventArgs e)
+        {
+            if (OnCableTypeChanged != null)
+                OnCableTypeChanged(sender, EventArgs.Empty);
         }
 
         /// <summary>

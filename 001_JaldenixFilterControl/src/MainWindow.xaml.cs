@@ -13,6 +13,15 @@ namespace Jaldenix.Filter.Control
             // This is a static event, and the window is never removed from it.
             App.OnFilterUnInitialized += new EventHandler(App_OnFilterUnInitialized);
             Loaded += new System.Windows.RoutedEventHandler(MainWindow_Loaded);
+            Closing += (s, e) => (DataContext as MainWindowViewModel).ClosingCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// Each page the window loads gets its view model from SourceChangingCommand.
+        /// </summary>
+        protected override void OnContentLoaded(object content)
+        {
+            (DataContext as MainWindowViewModel).SourceChangingCommand.Execute(content);
         }
 
         public event EventHandler WindowLoaded;

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Input;
-using XamlDemo.Controls;
 using FirstFloor.ModernUI.Presentation;
 using Microsoft.Win32;
 
