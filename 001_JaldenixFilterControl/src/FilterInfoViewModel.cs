@@ -42,6 +42,11 @@ namespace Jaldenix.Filter.Control
 
         void ActualFilterData_OnTimeUntilNextServiceChanged(object sender, EventArgs e)
         {
+            // These strings are computed when read; each reading from the pump makes bindings
+            // read them again.
+            NextServiceDateString = null;
+            FirmwareVersionString = null;
+            FilterTypeString = null;
         }
 
         void ActualFilterData_OnTimeSinceLastServiceChanged(object sender, EventArgs e)
