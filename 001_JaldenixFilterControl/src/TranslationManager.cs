@@ -5,8 +5,8 @@ using System.Threading;
 namespace Jaldenix.Filter.Control
 {
     /// <summary>
-    /// Holds the current language and translates resource keys into it through the translation
-    /// provider.
+    /// Holds the current language, which Global's texts follow too, and translates resource keys
+    /// into it through the translation provider.
     /// </summary>
     public class TranslationManager
     {
@@ -31,6 +31,7 @@ namespace Jaldenix.Filter.Control
                 {
                     _currentLanguage = value;
                     Thread.CurrentThread.CurrentUICulture = value;
+                    Resources.Global.Culture = value;
                     if (LanguageChanged != null)
                     {
                         LanguageChanged(this, EventArgs.Empty);
