@@ -178,6 +178,25 @@ namespace Jaldenix.Filter.Tests
             }
         }
 
+        [Fact]
+        public void ReplyFailingTheCheckIsStillReturned()
+        {
+            byte[] data = new byte[128];
+            data[0] = 7;
+            FilterResponse response = FilterDriver.Instance.ExecuteFilterCommand(new FilterCommandMetadata()
+            {
+                FilterCommand = FilterCommands.CMD_SET_NORMALMODE,
+                ExpectedResponseParameter = FilterCommands.REP_SEND_ACK,
+                ExpectedCommandDataParameter = FilterCommands.CMD_SET_MODE,
+                SendFrameLength = 5,
+                Data = data
+            }, false, 96);
+
+            Assert.False(response.ResponseSuccessful);
+            Assert.Equal(FilterCommands.REP_SEND_ACK, response.FilterDataFrame.Command);
+            Assert.Equal((byte)FilterCommands.CMD_SET_NORMALMODE, response.FilterDataFrame.Data[0]);
+        }
+
         [Theory]
         [InlineData(0x0000, PumpModes.PM_UNAVAILABLE)]
         [InlineData(0x0001, PumpModes.PM_NORMAL)]
