@@ -397,9 +397,7 @@ namespace Jaldenix.Filter.Driver
             IsExecutingCommand = true;
             DateTime dateTime = DateTime.Now;
             int hour = dateTime.Hour;
-            // Hour and minute come from two separate clock reads and can disagree across an hour
-            // boundary.
-            int minute = DateTime.Now.Minute;
+            int minute = dateTime.Minute;
 
             byte[] cmdData = new byte[128];
             cmdData[0] = (byte)hour;

@@ -100,11 +100,15 @@ namespace Jaldenix.Filter.Tests
         [Fact]
         public void SpecialFilterData()
         {
+            DateTime before = DateTime.Now;
             Assert.True(_controller.SetSpecialFilterData(21, 15));
+            DateTime after = DateTime.Now;
 
             SpecialData special = _controller.GetSpecialFilterData();
             Assert.Equal(21, special.StartHour);
             Assert.Equal(15, special.StartMinute);
+            Assert.Contains((special.Hour, special.Minute),
+                new[] { ((byte)before.Hour, (byte)before.Minute), ((byte)after.Hour, (byte)after.Minute) });
         }
 
         [Fact]

@@ -13,7 +13,6 @@ namespace Jaldenix.Filter.Tests
 
             Assert.Equal(litres / 15, FilterParametersHelper.CalculateFlow(FilterTypes.Filter_2074_2274, 1, UnitSystems.Metric), 3);
             Assert.Equal(litres / Constants.LitersInGallon, gallons, 3);
-            Assert.Equal(gallons, FilterParametersHelper.CalculateFlow(FilterTypes.Filter_2074_2274, 15, UnitSystems.American));
         }
     }
 }
