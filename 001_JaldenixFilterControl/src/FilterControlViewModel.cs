@@ -75,10 +75,10 @@ namespace Jaldenix.Filter.Control
             switch (_selectedSource.OriginalString)
             {
                 case "/View/ConstantFlow.xaml":
-                    SelectedViewModel = new ConstantFlowViewModel(App.FilterData.SollStep);
+                    SelectedViewModel = new ConstantFlowViewModel(App.ActualFilterData.FlowRate);
                     break;
                 case "/View/ManualMode.xaml":
-                    SelectedViewModel = new ManualModeViewModel(App.FilterData.SollStep);
+                    SelectedViewModel = new ManualModeViewModel(App.ActualFilterData.FlowRate);
                     break;
                 case "/View/BioMode.xaml":
                     FilterDataService.GetFilterSettingsData();

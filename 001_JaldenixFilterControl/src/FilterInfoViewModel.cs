@@ -91,9 +91,7 @@ namespace Jaldenix.Filter.Control
 
         void ActualFilterData_OnRotorSpeedChanged(object sender, EventArgs e)
         {
-            // The division comes before the multiplication. If Frequenz is an integer, 2550 gives
-            // 25 * 60 = 1500.
-            RotorSpeedString = string.Format("{0} {1} rpm", Global.RotorSpeed, App.FilterData.Frequenz / 100 * 60);
+            RotorSpeedString = string.Format("{0} {1} rpm", Global.RotorSpeed, App.FilterData.Frequenz * 60 / 100);
         }
 
         #endregion Methods

@@ -328,9 +328,8 @@ namespace Jaldenix.Filter.Control
         void systemSettingsViewModel_OnCableTypeChanged(object sender, EventArgs e)
         {
             if (OnCableTypeChanged != null) OnCableTypeChanged(sender, EventArgs.Empty);
-            // Choosing a mixed bus also sets the device type on the running controller. Other
-            // cable types leave it unchanged.
-            if (GlobalApplicationClass.GetCableType == CableTypes.MixedBus) App.GlobalFilterController.SetDeviceType(true);
+            // The running controller reads the echo only on a mixed bus.
+            App.GlobalFilterController.SetDeviceType(GlobalApplicationClass.GetCableType == CableTypes.MixedBus);
         }
 
         void systemSettingsViewModel_OnUnitSystemChanged(object sender, EventArgs e)
@@ -614,6 +613,7 @@ namespace Jaldenix.Filter.Control
                     // follows 20 failures counted since the last attempt, at least about 4 s of
                     // failing calls.
                     timeoutCount++;
+                    App.GlobalFilterController.IsExecutingCommand = false;
                     Thread.Sleep(_errorPause);
                 }
                 if (!App.GlobalFilterController.IsExecutingCommand)
