@@ -6,10 +6,11 @@ using Xunit;
 namespace Jaldenix.Filter.Tests
 {
     /// <summary>
-    /// The controller's jobs against the pump stand-in on a serial pty pair.
+    /// The controller's jobs against the pump stand-in on a serial pty pair. After each test the
+    /// controller is opened on the first pump again.
     /// </summary>
     [Collection("Pump")]
-    public class FilterControllerTests
+    public class FilterControllerTests : IDisposable
     {
         private readonly PumpFixture _pump;
         private readonly FilterController _controller;
@@ -18,6 +19,11 @@ namespace Jaldenix.Filter.Tests
         {
             _pump = pump;
             _controller = pump.Controller;
+        }
+
+        public void Dispose()
+        {
+            _pump.Restore();
         }
 
         private PumpModes Mode()
@@ -114,72 +120,44 @@ namespace Jaldenix.Filter.Tests
         [Fact]
         public void ChangingAndReleasingThePort()
         {
-            try
-            {
-                _controller.SetConstantFlow(2);
-                _controller.ChangePortName(_pump.SecondPumpPort);
-                _controller.SetConstantFlow(8);
-                Assert.Equal(8, _controller.GetFilterData().SollStep);
+            _controller.SetConstantFlow(2);
+            _controller.ChangePortName(_pump.SecondPumpPort);
+            _controller.SetConstantFlow(8);
+            Assert.Equal(8, _controller.GetFilterData().SollStep);
 
-                _controller.ChangePortName(_pump.PumpPort);
-                Assert.Equal(2, _controller.GetFilterData().SollStep);
+            _controller.ChangePortName(_pump.PumpPort);
+            Assert.Equal(2, _controller.GetFilterData().SollStep);
 
-                _controller.UninitializeCurrentPort();
-                Assert.Throws<InvalidOperationException>(() => _controller.GetFilterData());
-            }
-            finally
-            {
-                _pump.Restore();
-            }
+            _controller.UninitializeCurrentPort();
+            Assert.Throws<InvalidOperationException>(() => _controller.GetFilterData());
         }
 
         [Fact]
         public void ConstantFlowOutsideTheStepsSendsNothing()
         {
-            try
-            {
-                // With no port open, any exchange would throw.
-                _controller.UninitializeCurrentPort();
-                Assert.False(_controller.SetConstantFlow(-1));
-                Assert.False(_controller.SetConstantFlow(15));
-                Assert.False(_controller.IsExecutingCommand);
-            }
-            finally
-            {
-                _pump.Restore();
-            }
+            // With no port open, any exchange would throw.
+            _controller.UninitializeCurrentPort();
+            Assert.False(_controller.SetConstantFlow(-1));
+            Assert.False(_controller.SetConstantFlow(15));
+            Assert.False(_controller.IsExecutingCommand);
         }
 
         [Fact]
         public void PortWithNoPumpTimesOut()
         {
-            try
-            {
-                _controller.InitializeFilterDriver(_pump.SilentPort);
-                Assert.Throws<TimeoutException>(() => _controller.GetFilterDeviceType());
-            }
-            finally
-            {
-                _pump.Restore();
-            }
+            _controller.InitializeFilterDriver(_pump.SilentPort);
+            Assert.Throws<TimeoutException>(() => _controller.GetFilterDeviceType());
         }
 
         [Fact]
         public void BusDeviceDropsTheEcho()
         {
-            try
-            {
-                _controller.SetDeviceType(true);
-                _controller.InitializeFilterDriver(_pump.EchoPort);
+            _controller.SetDeviceType(true);
+            _controller.InitializeFilterDriver(_pump.EchoPort);
 
-                Assert.True(_controller.SetConstantFlow(5));
-                Assert.Equal(5, _controller.GetFilterData().SollStep);
-                Assert.Equal((int)FilterTypes.Filter_2074_2274, _controller.GetFilterDeviceType());
-            }
-            finally
-            {
-                _pump.Restore();
-            }
+            Assert.True(_controller.SetConstantFlow(5));
+            Assert.Equal(5, _controller.GetFilterData().SollStep);
+            Assert.Equal((int)FilterTypes.Filter_2074_2274, _controller.GetFilterDeviceType());
         }
 
         [Fact]
