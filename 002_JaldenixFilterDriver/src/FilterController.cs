@@ -225,11 +225,12 @@ namespace Jaldenix.Filter.Driver
         public bool SetManualMode()
         {
             Trace.WriteLine(">>>>>>>>>>>>>>>> FC SetManualMode");
-            // Nested calls below set and clear the flag themselves, so it is false for a moment
-            // between steps; it is set again only at the end.
+            // The nested SetConstantFlow clears the flag when it ends, so it is set again for the
+            // pump-mode commands and pauses that follow.
             IsExecutingCommand = true;
             //First set the constant flow mode
             SetConstantFlow(0);
+            IsExecutingCommand = true;
             //Delay then send command again
             Thread.Sleep(200);
             //Then we send a request to set manual mode
@@ -332,7 +333,7 @@ namespace Jaldenix.Filter.Driver
                 FilterCommand = FilterCommands.CMD_WRITE_SPECIALDATA,
                 ExpectedResponseParameter = FilterCommands.REP_SEND_ACK,
                 ExpectedCommandDataParameter = FilterCommands.CMD_WRITE_SPECIALDATA,
-                ExpectedReceiveFrameLength = 68,
+                ExpectedReceiveFrameLength = 6,
                 SendFrameLength = 68,
                 Data = cmdData
             };

@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
+using System.Threading.Tasks;
 using Jaldenix.Filter.Common;
 using Jaldenix.Filter.Driver;
 using Xunit;
@@ -91,7 +94,19 @@ namespace Jaldenix.Filter.Tests
         [Fact]
         public void ManualModeWithKeys()
         {
-            Assert.True(_controller.SetManualMode());
+            // The switch pauses 400 ms in all, so the busy flag must read set for the 300 ms after
+            // it is first seen.
+            Task<bool> switching = Task.Run(() => _controller.SetManualMode());
+            Assert.True(SpinWait.SpinUntil(() => _controller.IsExecutingCommand, 5000));
+            Stopwatch watch = Stopwatch.StartNew();
+            bool seenIdle = false;
+            while (watch.ElapsedMilliseconds < 300)
+            {
+                seenIdle |= !_controller.IsExecutingCommand;
+                Thread.Sleep(10);
+            }
+            Assert.True(switching.Result);
+            Assert.False(seenIdle);
             Assert.Equal(PumpModes.MANUAL, Mode());
             Assert.Equal(0, _controller.GetFilterData().SollStep);
 
