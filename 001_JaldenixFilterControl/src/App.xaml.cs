@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Markup;
 using Jaldenix.Filter.Common;
 using System.ComponentModel;
+using System.Diagnostics;
 using FirstFloor.ModernUI.Windows.Controls;
 using Threading = System.Threading.Tasks;
 
@@ -140,8 +141,9 @@ namespace Jaldenix.Filter.Control
         {
             try
             {
-                // Every unhandled exception ends the process with exit code 0.
-                Environment.Exit(0);
+                // Every unhandled exception is traced and ends the process with exit code 1.
+                Trace.WriteLine(string.Format("Unhandled exception: {0}", e));
+                Environment.Exit(1);
             }
             catch
             {
@@ -155,9 +157,10 @@ namespace Jaldenix.Filter.Control
         /// <param name="e"></param>
         void mainWindow_WindowLoaded(object sender, EventArgs e)
         {
-            // Initialize runs on a pool thread, so it must not touch UI objects directly, and an
-            // exception it throws is not observed here.
-            Threading.Task.Factory.StartNew((Action)MainWindowViewModel.Initialize);
+            // Initialize runs on a pool thread, so it must not touch UI objects directly. An
+            // exception it throws goes to HandleUnhandledException.
+            Threading.Task.Factory.StartNew((Action)MainWindowViewModel.Initialize)
+                .ContinueWith(task => HandleUnhandledException(task.Exception), Threading.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -225,9 +228,9 @@ namespace Jaldenix.Filter.Control
             // thread, outside the dispatcher handlers.
             var language = new CultureInfo(GlobalApplicationClass.ApplicationLanguageCode);
             Jaldenix.Filter.Control.Resources.Global.Culture = language;
-            // Thread.CurrentThread is the worker thread from OnStartup, not the UI thread.
-            Thread.CurrentThread.CurrentCulture = language;
-            Thread.CurrentThread.CurrentUICulture = language;
+            // The default culture of every thread that sets none itself, the UI thread included.
+            CultureInfo.DefaultThreadCurrentCulture = language;
+            CultureInfo.DefaultThreadCurrentUICulture = language;
             // Metadata for a type can be overridden only once per process, so a second call to
             // this method throws.
             FrameworkElement.LanguageProperty.OverrideMetadata(
@@ -326,23 +329,24 @@ namespace Jaldenix.Filter.Control
 
         internal static void ShutDown()
         {
-            // With no subscriber, nothing happens: the flag stays false and the application is not
-            // shut down.
-            if (OnProgramShuttingDown != null)
+            // The flag is set before the handlers run so they can see it.
+            GlobalApplicationClass.ApplicationShuttingDown = true;
+            try
             {
-                try
-                {
-                    // The flag is set before the handlers run so they can see it.
-                    GlobalApplicationClass.ApplicationShuttingDown = true;
-                    // If a handler throws, both shutdown calls below are skipped.
+                if (OnProgramShuttingDown != null)
                     OnProgramShuttingDown(null, null);
-                    Application.Current.Dispatcher.InvokeShutdown();
-                    Application.Current.Shutdown();
-                }
-                catch
-                {
-                }
             }
+            catch (Exception ex)
+            {
+                // A failing handler does not keep the application running.
+                Trace.WriteLine(string.Format("Shutdown handler failed: {0}", ex));
+            }
+            // Both shutdown calls run on the UI thread, whichever thread called this.
+            Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                Application.Current.Dispatcher.InvokeShutdown();
+                Application.Current.Shutdown();
+            }));
         }
 
         #region Filter Parameters
@@ -379,8 +383,7 @@ namespace Jaldenix.Filter.Control
             if (PropertyChanged != null)
             {
                 var e = new PropertyChangedEventArgs(propertyName);
-                // The sender is null because the event is raised for all instances alike.
-                PropertyChanged(null, e);
+                PropertyChanged(this, e);
             }
         }
 

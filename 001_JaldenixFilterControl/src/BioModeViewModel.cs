@@ -59,7 +59,7 @@ namespace Jaldenix.Filter.Control
         {
             this.IsBusy = false;
 
-            if (startHour > 24)
+            if (startHour > 23)
                 startHour = 0;
 
             if (startMinute > 59)
@@ -99,12 +99,12 @@ namespace Jaldenix.Filter.Control
         }
 
         /// <summary>
-        /// Only the display strings are rebuilt here, from the stored calculated values.
+        /// Setting the steps again calculates the flows and their strings in the new unit system.
         /// </summary>
         void App_OnUnitSystemChanged(object sender, EventArgs e)
         {
-            CalculatedFlowRateDayString = FilterDataService.FormatFlowRate(CalculatedFlowRateDay);
-            CalculatedFlowRateNightString = FilterDataService.FormatFlowRate(CalculatedFlowRateNight);
+            FlowRateDay = FlowRateDay;
+            FlowRateNight = FlowRateNight;
         }
 
         #endregion // Constructor
@@ -342,12 +342,14 @@ namespace Jaldenix.Filter.Control
                     _saveDataCommand = new RelayCommand(
                         (object o) =>
                         {
+                            // Disables the command until the save has ended.
+                            this.IsBusy = true;
                             Thread t = new Thread(new ThreadStart(SaveData));
                             t.Start();
                         },
                         (object o) =>
                         {
-                            return DataChanged;
+                            return DataChanged && !IsBusy;
                         });
                 }
                 return _saveDataCommand;

@@ -56,7 +56,8 @@ namespace Jaldenix.Filter.Control
 
         void App_OnUnitSystemChanged(object sender, EventArgs e)
         {
-            CalculatedFlowRateString = FilterDataService.FormatFlowRate(_calculatedFlowRate);
+            // Setting the step again calculates the flow and its string in the new unit system.
+            this.FlowRate = FlowRate;
         }
 
         #endregion // Constructor
@@ -137,12 +138,14 @@ namespace Jaldenix.Filter.Control
                     _saveDataCommand = new RelayCommand(
                         (object o) =>
                         {
+                            // Disables the command until the save has ended.
+                            this.IsBusy = true;
                             Thread t = new Thread(new ThreadStart(SaveData));
                             t.Start();
                         },
                         (object o) =>
                         {
-                            return DataChanged;
+                            return DataChanged && !IsBusy;
                         });
                 }
                 return _saveDataCommand;

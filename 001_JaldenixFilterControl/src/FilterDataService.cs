@@ -68,6 +68,7 @@ namespace Jaldenix.Filter.Control
             {
                 // A slot with no Name value is treated as empty, and callers get null instead of
                 // settings.
+                userFilterSettingsSubKey.Close();
                 return null;
             }
 
@@ -93,6 +94,7 @@ namespace Jaldenix.Filter.Control
 			userFilterSettings.FlowRateLow = ConvertToInt((string)userFilterSettingsSubKey.GetValue("FlowRateLow", null));
 			userFilterSettings.HighDuration = ConvertToInt((string)userFilterSettingsSubKey.GetValue("HighDuration", null));
 			userFilterSettings.LowDuration = ConvertToInt((string)userFilterSettingsSubKey.GetValue("LowDuration", null));
+			userFilterSettingsSubKey.Close();
 
 			return userFilterSettings;
 		}
@@ -134,6 +136,7 @@ namespace Jaldenix.Filter.Control
             userFilterSettingsSubKey.SetValue("FlowRateLow", userFilterSettings.FlowRateLow, RegistryValueKind.String);
             userFilterSettingsSubKey.SetValue("HighDuration", userFilterSettings.HighDuration, RegistryValueKind.String);
             userFilterSettingsSubKey.SetValue("LowDuration", userFilterSettings.LowDuration, RegistryValueKind.String);
+            userFilterSettingsSubKey.Close();
         }
 
         /// <summary>

@@ -40,11 +40,11 @@ namespace Jaldenix.Filter.Control
             ListView view = target as ListView;
             if (view != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     view.MouseDoubleClick += listView_MouseDoubleClick;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     view.MouseDoubleClick -= listView_MouseDoubleClick;
                 }
@@ -55,10 +55,8 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = sender as ListView;
             ICommand command = GetDoubleClickCommand(listView);
-            // CanExecute is always queried with null, whatever argument Execute receives
-            // afterwards. A command whose CanExecute depends on its parameter is judged on null,
-            // not on the ListView.
-            if (listView != null && command.CanExecute(null))
+            // CanExecute is asked with the same argument that Execute receives.
+            if (listView != null && command.CanExecute(listView))
             {
                 // The double-click and loaded commands receive the ListView itself. The key,
                 // mouse-enter and mouse-leave commands receive the event args instead.
@@ -89,11 +87,11 @@ namespace Jaldenix.Filter.Control
             ListView view = target as ListView;
             if (view != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     view.Loaded += listViewItem_Loaded;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     view.Loaded -= listViewItem_Loaded;
                 }
@@ -108,7 +106,7 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = sender as ListView;
             ICommand command = GetLoadedCommand(listView);
-            if (listView != null && command.CanExecute(null))
+            if (listView != null && command.CanExecute(listView))
             {
                 command.Execute(listView);
             }
@@ -137,11 +135,11 @@ namespace Jaldenix.Filter.Control
             ListView view = target as ListView;
             if (view != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     view.KeyDown += listView_KeyDown;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     view.KeyDown -= listView_KeyDown;
                 }
@@ -152,7 +150,7 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = sender as ListView;
             ICommand command = GetKeyDownCommand(listView);
-            if (listView != null && command.CanExecute(null))
+            if (listView != null && command.CanExecute(e))
             {
                 // The command gets the KeyEventArgs, so it can read the pressed key and set
                 // Handled.
@@ -184,11 +182,11 @@ namespace Jaldenix.Filter.Control
             ListView view = target as ListView;
             if (view != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     view.MouseEnter += listView_MouseEnter;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     view.MouseEnter -= listView_MouseEnter;
                 }
@@ -199,7 +197,7 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = sender as ListView;
             ICommand command = GetMouseEnterCommand(listView);
-            if (listView != null && command.CanExecute(null))
+            if (listView != null && command.CanExecute(e))
             {
                 command.Execute(e);
             }
@@ -229,11 +227,11 @@ namespace Jaldenix.Filter.Control
             ListView view = target as ListView;
             if (view != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     view.MouseLeave += listView_MouseLeave;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     view.MouseLeave -= listView_MouseLeave;
                 }
@@ -244,7 +242,7 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = sender as ListView;
             ICommand command = GetMouseLeaveCommand(listView);
-            if (listView != null && command.CanExecute(null))
+            if (listView != null && command.CanExecute(e))
             {
                 command.Execute(e);
             }
@@ -302,6 +300,7 @@ namespace Jaldenix.Filter.Control
                 if (Associations.ContainsKey(listView))
                 {
                     Associations[listView].Dispose();
+                    Associations.Remove(listView);
                 }
             }
         }
@@ -324,6 +323,7 @@ namespace Jaldenix.Filter.Control
         {
             ListView listView = (ListView)sender;
             Associations[listView].Dispose();
+            Associations.Remove(listView);
             listView.Unloaded -= ListView_Unloaded;
         }
 

@@ -30,6 +30,8 @@ namespace Jaldenix.Filter.Control
 
         private Task _filterInitializationSignalTask;
 
+        private Task _pollFilterDataTask;
+
         private bool _isTabActivated;
 
         #region Public properties
@@ -458,8 +460,12 @@ namespace Jaldenix.Filter.Control
                     App.IsFilterInitialized = true;
                     _portFound = true;
                     // The polling loop starts only after the port and the initialized flag are
-                    // set, because it reads through the same controller.
-                    Task.Factory.StartNew(PollFilterData);
+                    // set, because it reads through the same controller. A reconnect from within
+                    // the running loop starts no second one.
+                    if (_pollFilterDataTask == null || _pollFilterDataTask.Status != TaskStatus.Running)
+                    {
+                        _pollFilterDataTask = Task.Factory.StartNew(PollFilterData);
+                    }
                     App.FirmwareVersion = App.GlobalFilterController.GetFilterFirmwareVersion();
                 }
                 else
@@ -621,6 +627,8 @@ namespace Jaldenix.Filter.Control
                     if (timeoutCount >= threshold)
                     {
                         FilterConnected = false;
+                        // Cleared so the pulser below runs until a good read sets it again.
+                        App.IsFilterInitialized = false;
                         // _previousPumpMode is set along with the mode, so the first real mode
                         // read after the link returns counts as a change and switches the page
                         // away from the connecting page.

@@ -61,9 +61,8 @@ namespace Jaldenix.Filter.Control
 
         void App_OnUnitSystemChanged(object sender, EventArgs e)
         {
-            // Only the string is rebuilt. CalculatedFlowRate keeps the value computed for the unit
-            // system that was active when FlowRate was last set.
-            CalculatedFlowRateString = FilterDataService.FormatFlowRate(CalculatedFlowRate);
+            // Setting the step again calculates the flow and its string in the new unit system.
+            FlowRate = FlowRate;
         }
         #endregion
 
@@ -187,11 +186,11 @@ namespace Jaldenix.Filter.Control
             {
                 if (_saveDataCommand == null)
                 {
-                    // Each execution starts a new thread. The command stays enabled while a save
-                    // is running.
+                    // Each execution starts a new thread. IsBusy is set here, so the command is
+                    // disabled until the save has ended.
                     _saveDataCommand = new RelayCommand(
-                    a => new Thread(new ThreadStart(SaveData)).Start(),
-                    b => true);
+                    a => { IsBusy = true; new Thread(new ThreadStart(SaveData)).Start(); },
+                    b => !IsBusy);
                 }
                 return _saveDataCommand;
             }

@@ -73,8 +73,9 @@ namespace Jaldenix.Filter.Control
 
         void App_OnUnitSystemChanged(object sender, EventArgs e)
         {
-            CalculatedFlowRateHighString = FilterDataService.FormatFlowRate(CalculatedFlowRateHigh);
-            CalculatedFlowRateLowString = FilterDataService.FormatFlowRate(CalculatedFlowRateLow);
+            // Setting the steps again calculates the flows and their strings in the new unit system.
+            FlowRateHigh = FlowRateHigh;
+            FlowRateLow = FlowRateLow;
         }
 
         #endregion // Constructor
@@ -277,12 +278,14 @@ namespace Jaldenix.Filter.Control
                     _saveDataCommand = new RelayCommand(
                         (object o) =>
                         {
+                            // Disables the command until the save has ended.
+                            this.IsBusy = true;
                             Thread t = new Thread(new ThreadStart(SaveData));
                             t.Start();
                         },
                         (object o) =>
                         {
-                            return DataChanged;
+                            return DataChanged && !IsBusy;
                         });
                 }
                 return _saveDataCommand;

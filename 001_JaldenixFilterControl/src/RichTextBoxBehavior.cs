@@ -41,7 +41,7 @@ namespace Jaldenix.Filter.Control
 
         public static string GetAggregatedText(DependencyObject obj)
         {
-            return obj.GetValue(AggregatedTextProperty).ToString();
+            return (string)obj.GetValue(AggregatedTextProperty);
         }
 
         public static void SetAggregatedText(DependencyObject obj, string value)
@@ -68,8 +68,7 @@ namespace Jaldenix.Filter.Control
             if (e.NewValue != null && !e.NewValue.Equals(e.OldValue) && target != null)
             {
                 ICommand command = RichTextBoxBehavior.GetContentCommand(rtb);
-                // CanExecute is asked with null while Execute receives the RichTextBox.
-                if (command != null && command.CanExecute(null))
+                if (command != null && command.CanExecute(rtb))
                 {
                     command.Execute(rtb);
                 }

@@ -551,8 +551,8 @@ namespace Jaldenix.Filter.Control
         /// </summary>
         private void ActivateMode(object sender)
         {
-            // An exception from any step ends the method silently. Device calls made before the
-            // failure stay applied, and the view does not change.
+            // An exception from any step ends the method with an error message. Device calls made
+            // before the failure stay applied, and the view does not change.
             try
             {
                 UserFilterSettings parameters = sender as UserFilterSettings;
@@ -620,8 +620,9 @@ namespace Jaldenix.Filter.Control
                     App.MainAppWindow.ContentSource = new Uri(@"View/FilterControl.xaml", UriKind.Relative);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

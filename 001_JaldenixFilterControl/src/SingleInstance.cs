@@ -33,8 +33,12 @@ namespace Jaldenix.Filter.Control
 
             if (firstApplication)
             {
-                eventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, eventName);
+                // Another launch may have made the event since; then this one is not the first.
+                eventWaitHandle = new EventWaitHandle(false, EventResetMode.AutoReset, eventName, out firstApplication);
+            }
 
+            if (firstApplication)
+            {
                 // A timeout of -1 waits without limit, and false keeps the wait registered, so
                 // every later launch fires the callback again.
                 ThreadPool.RegisterWaitForSingleObject(eventWaitHandle, EventWaitHandleCallback, application, -1, false);

@@ -32,14 +32,14 @@ DependencyProperty.RegisterAttached("LostFocusCommand",
             var uc = target as UserControl;
             if (uc != null)
             {
-                if (e.NewValue != null)
+                if (e.NewValue != null && e.OldValue == null)
                 {
                     uc.LostFocus += userControl_LostFocus;
                     uc.GotFocus += userControl_GotFocus;
                     uc.MouseEnter += userControl_MouseEnter;
                     uc.MouseEnter += userControl_MouseLeave;
                 }
-                else
+                else if (e.NewValue == null)
                 {
                     uc.LostFocus -= userControl_LostFocus;
                     uc.GotFocus -= userControl_GotFocus;
@@ -74,8 +74,7 @@ DependencyProperty.RegisterAttached("LostFocusCommand",
         {
             var selector = sender as UserControl;
             var command = GetLostFocusCommand(selector);
-            // CanExecute is asked with null while Execute receives the control.
-            if (command != null && command.CanExecute(null))
+            if (command != null && command.CanExecute(selector))
             {
                 command.Execute(selector);
             }

@@ -20,8 +20,8 @@ namespace Jaldenix.Filter.Control
         static SelectCableViewModel _selectCableViewModel;
 
         /// <summary>
-        /// Runs on every instantiation. FilterType and ActualFilterData are reset each time, while
-        /// the view models are built only on the first run.
+        /// Runs on every instantiation. FilterType is reset each time, ActualFilterData is built
+        /// only when there is none, and the view models only on the first run.
         /// </summary>
         public ViewModelLocator()
         {
@@ -30,7 +30,10 @@ namespace Jaldenix.Filter.Control
             App.FilterType = FilterTypes.Filter_2074_2274;
             // Must exist before FilterInfoViewModel is built, because its constructor subscribes
             // to this object's events.
-            App.ActualFilterData = new ActualFilterData();
+            if (App.ActualFilterData == null)
+            {
+                App.ActualFilterData = new ActualFilterData();
+            }
 
             if (_mainWindowViewModel == null)
             {
