@@ -178,7 +178,6 @@ namespace Jaldenix.Filter.Driver
             };
 
             FilterResponse response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            FilterDataFrame data = response.FilterDataFrame;
             // The flag is cleared before the result is checked, so it is false again whether the
             // key press succeeded or not.
             IsExecutingCommand = false;
@@ -212,7 +211,6 @@ namespace Jaldenix.Filter.Driver
                 };
 
                 response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-                FilterDataFrame data = response.FilterDataFrame;
             }
             IsExecutingCommand = false;
             if (response.ResponseSuccessful)
@@ -316,7 +314,6 @@ namespace Jaldenix.Filter.Driver
             };
 
             FilterResponse response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            FilterDataFrame data = response.FilterDataFrame;
 
             //Lastly, we need to set the time that bio mode was started.
             int hour = dateTime.Hour;
@@ -338,8 +335,7 @@ namespace Jaldenix.Filter.Driver
                 Data = cmdData
             };
 
-            FilterResponse specialDataResponse = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            data = specialDataResponse.FilterDataFrame;
+            _filterDriver.ExecuteFilterCommand(command, false, 96);
             IsExecutingCommand = false;
             // Only the mode command decides the result; the special data reply is read but not
             // checked.
@@ -383,7 +379,6 @@ namespace Jaldenix.Filter.Driver
             };
 
             FilterResponse response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            FilterDataFrame data = response.FilterDataFrame;
             IsExecutingCommand = false;
             if (response.ResponseSuccessful)
             {
@@ -417,7 +412,6 @@ namespace Jaldenix.Filter.Driver
             };
 
             FilterResponse response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            FilterDataFrame data = response.FilterDataFrame;
             IsExecutingCommand = false;
             if (response.ResponseSuccessful)
             {
@@ -562,8 +556,8 @@ namespace Jaldenix.Filter.Driver
             Trace.WriteLine(">>>>>>>>>>>>>>>> FC SetPumpMode");
             byte[] cmdData = new byte[128];
             // The mode value is split little endian: low byte in slot 0, high byte in slot 1.
-            cmdData[1] = (byte)(((short)pumpMode >> 8));
-            cmdData[0] = (byte)(((short)pumpMode) & 0xff);
+            cmdData[1] = (byte)((short)pumpMode >> 8);
+            cmdData[0] = (byte)((short)pumpMode & 0xff);
 
             FilterCommandMetadata command = new FilterCommandMetadata()
             {
@@ -576,7 +570,6 @@ namespace Jaldenix.Filter.Driver
             };
 
             FilterResponse response = _filterDriver.ExecuteFilterCommand(command, false, 96);
-            FilterDataFrame data = response.FilterDataFrame;
             if (response.ResponseSuccessful)
             {
                 return true;
