@@ -236,7 +236,7 @@ namespace Jaldenix.Filter.Control
             get { return _startMinute; }
             set
             {
-                _startMinute = value; ;
+                _startMinute = value;
                 OnPropertyChanged(() => StartMinute);
 
                 StartMinuteString = string.Format("{0} s", _startMinute);
@@ -297,7 +297,7 @@ namespace Jaldenix.Filter.Control
 
                 OnPropertyChanged(() => StartMinutesTotal);
 
-                int startHour = (int)Math.Truncate((decimal)StartMinutesTotal / 60);
+                int startHour = StartMinutesTotal / 60;
                 StartHour = (short)startHour;
 
                 int startMinute = (StartMinutesTotal - startHour * 60);
@@ -367,7 +367,7 @@ namespace Jaldenix.Filter.Control
             this.IsBusy = true;
 
             // Rebuilds hour and minute from the total so the values sent match the total shown.
-            int startHour = (int)Math.Truncate((decimal)StartMinutesTotal / 60);
+            int startHour = StartMinutesTotal / 60;
             int startMinute = (StartMinutesTotal - startHour * 60);
 
             this.StartHour = (short)startHour;

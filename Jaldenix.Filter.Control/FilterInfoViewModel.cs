@@ -68,7 +68,7 @@ namespace Jaldenix.Filter.Control
         {
             // Reads App.FilterData.DFS, not ActualFilterData.FlowRate. Example: DFS 250 gives 2.5
             // * 60 = 150 l/h.
-            double flowrate = (App.FilterData.DFS / (double)100) * 60; // interne Einheit ln/min, anzeige l/h bzw. ga/min, anzeige gal/h
+            double flowrate = App.FilterData.DFS / 100.0 * 60; // interne Einheit ln/min, anzeige l/h bzw. ga/min, anzeige gal/h
             string strFlowrate = string.Empty;
             // Any other unit system leaves strFlowrate empty, so only the caption is shown.
             if (GlobalApplicationClass.GetUnitSystem == Jaldenix.Filter.Common.UnitSystems.Metric)
@@ -82,7 +82,7 @@ namespace Jaldenix.Filter.Control
                 strFlowrate = string.Format("{0} gal/h", (int)flowrate);
             }
 
-            CalculatedFlowRateString = string.Format("{0}: {1}", Global.FlowRate, strFlowrate); ;
+            CalculatedFlowRateString = string.Format("{0}: {1}", Global.FlowRate, strFlowrate);
         }
 
         void ActualFilterData_OnCalculatedFlowRateChanged(object sender, EventArgs e)

@@ -218,7 +218,7 @@ namespace Jaldenix.Filter.Control
             get { return _lowDuration; }
             set
             {
-                _lowDuration = value; ;
+                _lowDuration = value;
                 OnPropertyChanged(() => LowDuration);
 
                 LowDurationString = string.Format("{0} s", _lowDuration);

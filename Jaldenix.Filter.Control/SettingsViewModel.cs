@@ -579,7 +579,7 @@ namespace Jaldenix.Filter.Control
                             // SetBioMode.
                             if (App.FilterMode == PumpModes.LowLevel)
                             {
-                                App.GlobalFilterController.SetConstantFlow((int)App.FilterData.SollStep);
+                                App.GlobalFilterController.SetConstantFlow(App.FilterData.SollStep);
                             }
                             App.GlobalFilterController.SetBioMode(
                                 parameters.FlowRateDay,
@@ -601,7 +601,7 @@ namespace Jaldenix.Filter.Control
                             if (App.FilterMode == PumpModes.LowLevel ||
                                 App.FilterMode == PumpModes.BioMode)
                             {
-                                App.GlobalFilterController.SetConstantFlow((int)App.FilterData.SollStep);
+                                App.GlobalFilterController.SetConstantFlow(App.FilterData.SollStep);
                             }
 
                             App.GlobalFilterController.SetPulseMode(

@@ -47,12 +47,12 @@ namespace Jaldenix.Filter.Control
 
             if (_bioModeViewModel == null)
             {
-                _bioModeViewModel = new BioModeViewModel(5, 12, 13, (45));
+                _bioModeViewModel = new BioModeViewModel(5, 12, 13, 45);
             }
 
             if (_pulseModeViewModel == null)
             {
-                _pulseModeViewModel = new PulseModeViewModel(5, 12, 13, (45));
+                _pulseModeViewModel = new PulseModeViewModel(5, 12, 13, 45);
 
                 _pulseModeViewModel.CalculatedFlowRateHigh = 22f;
                 _pulseModeViewModel.CalculatedFlowRateHighString = "12 l/h";
@@ -85,7 +85,7 @@ namespace Jaldenix.Filter.Control
                 App.ActualFilterData.TimeUntilNextService = 4320;
                 App.ActualFilterData.RotorSpeed = 21;
                 // Shown divided by 60, so 54272 displays as 904 h.
-                App.ActualFilterData.RunningHours = (54272);
+                App.ActualFilterData.RunningHours = 54272;
                 // Set last, so 10 overwrites the 0 computed from the service times.
                 App.ActualFilterData.PollutionLevel = 10;
             }
@@ -95,11 +95,11 @@ namespace Jaldenix.Filter.Control
                 _settingsViewModel = new SettingsViewModel();
 
                 _settingsViewModel.UserFilterSettings1 = new UserFilterSettings { Name = "Constant Flow by Alex 1234567890", FilterMode = PumpModes.ConstantFlow, ConstantFlow = 12 };
-                _settingsViewModel.UserFilterSettings2 = new UserFilterSettings { Name = "Bio Mode by Alex", FilterMode = PumpModes.Bio, FlowRateDay = 14, FlowRateNight = 10, StartHour = 8, StartMinute = (35) };
-                _settingsViewModel.UserFilterSettings3 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.PulsMode, FlowRateHigh = 14, FlowRateLow = 10, HighDuration = 30, LowDuration = (120) };
+                _settingsViewModel.UserFilterSettings2 = new UserFilterSettings { Name = "Bio Mode by Alex", FilterMode = PumpModes.Bio, FlowRateDay = 14, FlowRateNight = 10, StartHour = 8, StartMinute = 35 };
+                _settingsViewModel.UserFilterSettings3 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.PulsMode, FlowRateHigh = 14, FlowRateLow = 10, HighDuration = 30, LowDuration = 120 };
 
-                _settingsViewModel.UserFilterSettings4 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.Bio, FlowRateDay = 14, FlowRateNight = 10, StartHour = 8, StartMinute = (35) };
-                _settingsViewModel.UserFilterSettings5 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.PulsMode, FlowRateHigh = 8, FlowRateLow = 2, HighDuration = 45, LowDuration = (10) };
+                _settingsViewModel.UserFilterSettings4 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.Bio, FlowRateDay = 14, FlowRateNight = 10, StartHour = 8, StartMinute = 35 };
+                _settingsViewModel.UserFilterSettings5 = new UserFilterSettings { Name = "Pulse Mode by Alex", FilterMode = PumpModes.PulsMode, FlowRateHigh = 8, FlowRateLow = 2, HighDuration = 45, LowDuration = 10 };
             }
 
             if (_selectCableViewModel == null)
