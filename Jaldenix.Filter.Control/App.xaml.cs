@@ -11,7 +11,7 @@ using Jaldenix.Filter.Common;
 using System.ComponentModel;
 using System.Diagnostics;
 using FirstFloor.ModernUI.Windows.Controls;
-using Threading = System.Threading.Tasks;
+using System.Threading.Tasks;
 
 namespace Jaldenix.Filter.Control
 {
@@ -159,8 +159,8 @@ namespace Jaldenix.Filter.Control
         {
             // Initialize runs on a pool thread, so it must not touch UI objects directly. An
             // exception it throws goes to HandleUnhandledException.
-            Threading.Task.Factory.StartNew((Action)MainWindowViewModel.Initialize)
-                .ContinueWith(task => HandleUnhandledException(task.Exception), Threading.TaskContinuationOptions.OnlyOnFaulted);
+            Task.Factory.StartNew(MainWindowViewModel.Initialize)
+                .ContinueWith(task => HandleUnhandledException(task.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Jaldenix.Filter.Control
 		public static UserFilterSettings GetUserFilterSettings(int slotNumber)
 		{
 			// get key subpath of the user filter settings
-			string keySubPath = string.Format(@"{0}\UserFilterSettings{1}", @"SOFTWARE\Jaldenix\ControlCenter", slotNumber);
+			string keySubPath = string.Format(@"{0}\UserFilterSettings{1}", GlobalApplicationClass.SettingsKeyPath, slotNumber);
 
 			// get subkey with given path of the user filter settings
 			RegistryKey userFilterSettingsSubKey = RegistryHelper.GetSubKey(keySubPath, true);
@@ -108,7 +108,7 @@ namespace Jaldenix.Filter.Control
         {
             // This uses the same path as GetUserFilterSettings, so slot 3 maps to
             // SOFTWARE\Jaldenix\ControlCenter\UserFilterSettings3.
-            string keySubPath = string.Format(@"{0}\UserFilterSettings{1}", @"SOFTWARE\Jaldenix\ControlCenter", slotNumber);
+            string keySubPath = string.Format(@"{0}\UserFilterSettings{1}", GlobalApplicationClass.SettingsKeyPath, slotNumber);
             RegistryKey userFilterSettingsSubKey = RegistryHelper.GetSubKey(keySubPath, true);
 
             // Store the user's given name in the registry. 

@@ -246,11 +246,9 @@ namespace Jaldenix.Filter.Control
         {
             // Save is enabled only while at least one selection differs from its saved value.
             // Countries are compared with the != operator on Country.
-            bool ret = SelectedCableType != this._previousCableType ||
+            return SelectedCableType != this._previousCableType ||
                 SelectedUnitSystem != this._previousUnitSystem ||
                 SelectedCountry != this._previousCountry;
-
-            return ret;
         }
         #endregion
 

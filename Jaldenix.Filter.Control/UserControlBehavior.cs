@@ -72,11 +72,11 @@ DependencyProperty.RegisterAttached("LostFocusCommand",
         /// </summary>
         private static void userControl_LostFocus(object sender, RoutedEventArgs e)
         {
-            var selector = sender as UserControl;
-            var command = GetLostFocusCommand(selector);
-            if (command != null && command.CanExecute(selector))
+            var userControl = sender as UserControl;
+            var command = GetLostFocusCommand(userControl);
+            if (command != null && command.CanExecute(userControl))
             {
-                command.Execute(selector);
+                command.Execute(userControl);
             }
         }
     }

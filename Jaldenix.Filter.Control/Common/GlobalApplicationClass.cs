@@ -10,7 +10,7 @@ namespace Jaldenix.Filter.Common
     /// </summary>
     public static class GlobalApplicationClass
     {
-        private const string SettingsKeyPath = @"SOFTWARE\Jaldenix\ControlCenter";
+        public const string SettingsKeyPath = @"SOFTWARE\Jaldenix\ControlCenter";
 
         public static bool ApplicationShuttingDown { get; set; }
 
