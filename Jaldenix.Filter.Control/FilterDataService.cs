@@ -33,7 +33,7 @@ namespace Jaldenix.Filter.Control
 				// A start time of 00:00 counts as a failed read. Up to five more requests are made
 				// with true, each followed by a 200 ms pause, so a reading that stays at 00:00
 				// adds five pauses, about 1 s in total.
-				for (int iterator = 1; iterator <= 5; iterator++)
+				for (int attempt = 1; attempt <= 5; attempt++)
 				{
 					App.SpecialFilterData = App.GlobalFilterController.GetSpecialFilterData(true);
 
